@@ -1,0 +1,63 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Diagnostics;
+
+namespace TunesCare.Dialogs
+{
+    public partial class DownloadingDialog : Tenorshare.UI.Windows.Controls.ModernWindow
+    {
+        private static readonly object _lock = new object();
+
+        public static DownloadingDialog Instance;
+        public static DownloadingDialog GetInstance()
+        {
+            if (Instance == null)
+            {
+                lock (_lock)
+                {
+                    if (Instance == null)
+                    {
+                        Instance = new DownloadingDialog();
+                    }
+                }
+            }
+            return Instance;
+        }
+
+        public DownloadingDialog()
+        {
+            InitializeComponent();
+            DataContext = ViewModels.ViewModelLocator.GetInstance().Downloading;
+        }
+
+        private void btn_OK(object sender, RoutedEventArgs e)
+        {
+            Process p = new Process();
+            try
+            {
+                Helper.LogHelper.WriteWebLog(WebLogWrapper.UserOperation.UserClickTCInstall, "");
+                p.StartInfo.UseShellExecute = false;
+                p.StartInfo.FileName = ViewModels.ViewModelLocator.GetInstance().Downloading.filePath;
+                p.StartInfo.CreateNoWindow = true;
+                p.Start();
+            }
+            catch
+            { }
+            this.Close();
+            Instance = null;
+        }
+
+        private void btn_cancel_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+            Instance = null;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            Instance = null;
+            base.OnClosed(e);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace TunesCare.Manager
+{
+    public class RegistryManager
+    {
+    }
+}
