@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Windows;
-using Tenorshare.UI.Presentation;
-using Tenorshare.Util;
+using Peldabex.UI.Presentation;
+using Peldabex.Util;
 using System.Threading.Tasks;
 using System.Diagnostics;
 using TunesCare.Manager;

@@ -8,7 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Diagnostics;
-using Tenorshare.UI.Presentation;
+using Peldabex.UI.Presentation;
 using TunesCare.Manager;
 using TunesCare.Helper;
 using TunesCare.Dialog;
@@ -69,9 +69,9 @@ namespace TunesCare
 
             // 获取注册相关控件
             IGTitleContainer = GetTemplateChild("Logo_image") as System.Windows.Controls.Image;
-            // Only the Free state changes the template defaults here. This must match the Free
-            // branch of OnRegistionChangedEvent.
-            if (RegisterService.GetInstance().CurrentState == WebLogWrapper.RegistrationState.Free)
+            // Only the No (registered) state changes the template defaults here. This must match
+            // the No branch of OnRegistionChangedEvent.
+            if (RegisterService.GetInstance().CurrentState == WebLogWrapper.RegistrationState.No)
             {
                 //隐藏购买和注册Button
                 Btn_purchase.Visibility = Visibility.Hidden;
@@ -107,9 +107,9 @@ namespace TunesCare
         //收到注册状态改变的消息
         void OnRegistionChangedEvent(WebLogWrapper.RegistrationState state)
         {
-            // Only Free hides the buttons. Every other state shows them again and restores the
-            // title logo.
-            if (state == WebLogWrapper.RegistrationState.Free)
+            // Only No (registered) hides the buttons. Every other state shows them again and
+            // restores the title logo.
+            if (state == WebLogWrapper.RegistrationState.No)
             {
                 // The state change can come from the background licence check, so the controls are
                 // updated through the dispatcher.

@@ -296,19 +296,19 @@ namespace TunesCare.Dialog
                 // way back except closing it.
                 switch (state)
                 {
-                    case RegistrationState.RegistrationState_Success:
+                    case RegistrationState.No:
                         {
                             root_template.ContentTemplate = (DataTemplate)FindResource("RegisterSucceedTemplate");
                             //web log
                             LogHelper.WriteWebLog(UserOperation.TunesService_Register_Result);
                         }
                         break;
-                    case RegistrationState.RegistrationState_Default:
-                    case RegistrationState.RegistrationState_Unknown:
-                    case RegistrationState.RegistrationState_NoService:
-                    case RegistrationState.RegistrationState_Anomaly:
-                    case RegistrationState.RegistrationState_ConnectionFailed:
-                    case RegistrationState.RegistrationState_Failed:
+                    case RegistrationState.None:
+                    case RegistrationState.NetException:
+                    case RegistrationState.OutOfTime:
+                    case RegistrationState.NotMatch:
+                    case RegistrationState.RegError:
+                    case RegistrationState.NoRegFile:
                         {
                             this.RegisterFailedText = LanguageHelper.GetInstance().GetString("RegisterDialog_failed");
                             root_template.ContentTemplate = (DataTemplate)FindResource("RegisterFailedTemplate");
@@ -318,7 +318,7 @@ namespace TunesCare.Dialog
                         break;
                     // Only this state gets its own message. Every other failure shares the generic
                     // text below.
-                    case RegistrationState.RegistrationState_CountOut:
+                    case RegistrationState.OutOfTerminal:
                         {
                             this.RegisterFailedText = LanguageHelper.GetInstance().GetString("RegisterDialog_CountOutFailed");
                             root_template.ContentTemplate = (DataTemplate)FindResource("RegisterFailedTemplate");

@@ -8,7 +8,7 @@ using TunesCare.Helper;
 
 namespace TunesCare.Dialogs
 {
-    public partial class AboutDialog : Tenorshare.UI.Windows.Controls.ModernWindow
+    public partial class AboutDialog : Peldabex.UI.Windows.Controls.ModernWindow
     {
         public AboutDialog()
         {

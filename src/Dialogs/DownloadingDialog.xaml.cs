@@ -5,7 +5,7 @@ using System.Diagnostics;
 
 namespace TunesCare.Dialogs
 {
-    public partial class DownloadingDialog : Tenorshare.UI.Windows.Controls.ModernWindow
+    public partial class DownloadingDialog : Peldabex.UI.Windows.Controls.ModernWindow
     {
         private static readonly object _lock = new object();
 
@@ -38,7 +38,7 @@ namespace TunesCare.Dialogs
             {
                 Helper.LogHelper.WriteWebLog(WebLogWrapper.UserOperation.UserClickTCInstall, "");
                 p.StartInfo.UseShellExecute = false;
-                p.StartInfo.FileName = ViewModels.ViewModelLocator.GetInstance().Downloading.filePath;
+                p.StartInfo.FileName = ((ViewModels.ICareFoneDownloadViewModel)DataContext).filePath;
                 p.StartInfo.CreateNoWindow = true;
                 p.Start();
             }

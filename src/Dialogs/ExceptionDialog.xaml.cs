@@ -1,8 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Tenorshare.UI.Windows.Controls;
-using Tenorshare.UI.Presentation;
+using Peldabex.UI.Windows.Controls;
+using Peldabex.UI.Presentation;
 
 namespace TunesCare.Dialogs
 {

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 
 namespace TunesCare.Dialogs
 {
-    public partial class MessageDialog : Tenorshare.UI.Windows.Controls.ModernWindow
+    public partial class MessageDialog : Peldabex.UI.Windows.Controls.ModernWindow
     {
         private string text;
         private MessageDialogResult messageBoxResult;

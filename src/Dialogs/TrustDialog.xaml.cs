@@ -6,7 +6,7 @@ namespace TunesCare.Dialogs
     /// <summary>
     /// TrustDialog.xaml 的交互逻辑
     /// </summary>
-    public partial class TrustDialog : Tenorshare.UI.Windows.Controls.ModernWindow
+    public partial class TrustDialog : Peldabex.UI.Windows.Controls.ModernWindow
     {
         public TrustDialog()
         {

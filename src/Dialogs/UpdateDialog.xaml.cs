@@ -4,7 +4,7 @@ using TunesCare.ViewModels;
 
 namespace TunesCare.Dialogs
 {
-    public partial class UpdateDialog : Tenorshare.UI.Windows.Controls.ModernWindow
+    public partial class UpdateDialog : Peldabex.UI.Windows.Controls.ModernWindow
     {
         public UpdateDialog()
         {

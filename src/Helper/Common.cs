@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.IO.Pipes;
 using System.Xml.Serialization;
 using DeviceService;
-using SharedLibrary.Share.Type;
 using WebLogWrapper;
 
 namespace TunesCare.Helper

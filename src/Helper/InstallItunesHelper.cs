@@ -2,9 +2,9 @@ using System;
 using System.Text;
 using System.IO;
 using WebLogWrapper;
-using Tenorshare.UI.Presentation;
-using Tenorshare.UI.Windows.Controls;
-using Tenorshare.Util;
+using Peldabex.UI.Presentation;
+using Peldabex.UI.Windows.Controls;
+using Peldabex.Util;
 using TunesCareDLL;
 
 namespace TunesCare.Helper
@@ -74,7 +74,7 @@ namespace TunesCare.Helper
                     return;
                 }
                
-                if (!Tenorshare.Util.NetUtils.NetworkStatus.IsAvailable)
+                if (!Peldabex.Util.NetUtils.NetworkStatus.IsAvailable)
                 {
                     this.Step = InstallItunesStep.DownloadTimeOut;
                     return;

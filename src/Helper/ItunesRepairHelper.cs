@@ -4,7 +4,7 @@ using System.Windows;
 using DeviceService;
 using TunesCare.Manager;
 using WebLogWrapper;
-using Tenorshare.Util;
+using Peldabex.Util;
 
 namespace TunesCare.Helper
 {
@@ -82,7 +82,7 @@ namespace TunesCare.Helper
 
                 foreach (DeviceContent item in DeviceManager.GetInstance().DeviceList)
                 {
-                    if (item.State == DeviceState.NORMAL_MODE || item.State == DeviceState.MODE_44)
+                    if (item.State == DeviceState.kNormalMode || item.State == DeviceState.kWiFiDeviceConnect)
                     {
                         ReiBootWrapper.GetInstance().Repair(item.DeviceHandle);
                         try
@@ -131,7 +131,7 @@ namespace TunesCare.Helper
                         Step = RepairItunesStep.DeepRepairFailed;
                         return;
                     }
-                    if (item.State == DeviceState.NORMAL_MODE || item.State == DeviceState.MODE_44)
+                    if (item.State == DeviceState.kNormalMode || item.State == DeviceState.kWiFiDeviceConnect)
                     {
                         ReiBootWrapper.GetInstance().DeepRepair(item.DeviceHandle);
                         try

@@ -8,7 +8,7 @@ using System.Windows.Threading;
 using System.Windows.Markup;
 using log4net;
 using Microsoft.Win32;
-using Tenorshare.Util;
+using Peldabex.Util;
 
 namespace TunesCare.Helper
 {

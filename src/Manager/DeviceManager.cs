@@ -43,7 +43,7 @@ namespace TunesCare.Manager
 
                 if (device != null)
                 {
-                    if (args.State == DeviceState.DEVICE_INVAILD)
+                    if (args.State == DeviceState.kNotDetected)
                     {
                         DeviceList.Remove(device);
                     }

@@ -1,4 +1,3 @@
-using TunesCare.API;
 using WebLogWrapper;
 
 

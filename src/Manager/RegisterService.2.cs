@@ -1,5 +1,4 @@
 using Peldabex.Util;
-using TunesCare.API;
 using System.Security.Cryptography;
 using System.Windows;
 using TunesCare.Dialogs;

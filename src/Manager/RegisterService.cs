@@ -8,8 +8,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using System.Windows.Shapes;
-using Tenorshare.Util.NetUtils;
+using Peldabex.Util.NetUtils;
 using TunesCare.Helper;
 using WebLogWrapper;
 

@@ -5,8 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
-using Tenorshare.UI.Presentation;
-using Tenorshare.Util;
+using Peldabex.UI.Presentation;
+using Peldabex.Util;
 using TunesCare.Dialogs;
 using TunesCare.Helper;
 using TunesCare.ViewModels;
@@ -169,7 +169,7 @@ namespace TunesCare.Pages
             Process.Start(new ProcessStartInfo(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "TunesCare.exe")) { Arguments = "Restart", UseShellExecute = false });
 
 
-            Process.Start(Tenorshare.Util.iTunesHelper.GetiTunesPath());
+            Process.Start(Peldabex.Util.iTunesHelper.GetiTunesPath());
             // OnExplicitShutdown keeps closing windows from ending the app on their own; only the
             // explicit Shutdown call below ends it.
             Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;

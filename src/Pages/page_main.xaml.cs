@@ -14,7 +14,7 @@ using TunesCare.Helper;
 
 using TunesCare.Manager;
 using TunesCare.ViewModels;
-using Tenorshare.UI.Presentation;
+using Peldabex.UI.Presentation;
 using DeviceService;
 using Microsoft.Win32;
 
@@ -543,9 +543,9 @@ namespace TunesCare.Pages
 			string iCareFoneRePair_KeyPath1 = "SoftWare\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\iCareFone";
 			string iCareFoneFullRePair_KeyPath2 = "SoftWare\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Tenorshare iCareFone";
 			string Detect_Value_Name = "UninstallString";
-			string output1 = Tenorshare.Util.RegistryHelper.GetRegistryData(Registry.LocalMachine, iCareFoneRePair_KeyPath1, Detect_Value_Name);
+			string output1 = Peldabex.Util.RegistryHelper.GetRegistryData(Registry.LocalMachine, iCareFoneRePair_KeyPath1, Detect_Value_Name);
 
-			string output2 = Tenorshare.Util.RegistryHelper.GetRegistryData(Registry.LocalMachine, iCareFoneFullRePair_KeyPath2, Detect_Value_Name);
+			string output2 = Peldabex.Util.RegistryHelper.GetRegistryData(Registry.LocalMachine, iCareFoneFullRePair_KeyPath2, Detect_Value_Name);
 			if ((output1 == "") && (output2 == ""))
 				return false;
 
@@ -554,10 +554,10 @@ namespace TunesCare.Pages
 
 		private void btn_repair_iTunes_Click(object sender, RoutedEventArgs e)
 		{
-			// Only a registration state other than rs_Unknown gets the register prompt; the
-			// unknown state instead logs the step and goes to the install-iTunes page without
-			// asking.
-			bool isUnreg = RegisterService.GetInstance().CurrentState == WebLogWrapper.RegistrationState.rs_Unknown;
+			// Only a registration state other than No (registered) gets the register prompt; a
+			// registered licence instead logs the step and goes to the install-iTunes page
+			// without asking.
+			bool isUnreg = RegisterService.GetInstance().CurrentState == WebLogWrapper.RegistrationState.No;
 			//弹出是否注册
 			if (!isUnreg && NotifyRegisterDialog.Show(Application.Current.MainWindow) == MessageBoxResult.Yes)
 			{

@@ -21,7 +21,7 @@ namespace TunesCare.ViewModels
                 if (status != value)
                 {
                     status = value;
-                    base.RaisePropertyChanged("status");
+                    base.RaisePropertyChanged("Status");
                 }
             }
         }

@@ -142,7 +142,7 @@ namespace TunesCare.ViewModels
             downloadedFileSizeTimer.Interval = new TimeSpan(0,0,0, 1);
             downloadedFileSizeTimer.Tick += DownloadedFileSizeTimer_Tick;
 
-            Step = IsNeedInstall() ? InstallComponentStep.ConfirmInstall : InstallComponentStep.NoNeedInstall;
+            Step = IsNeedInstall() ? InstallComponentStep.State_Error : InstallComponentStep.State_OK;
 
             NetworkStatus.AvailabilityChanged += delegate(object p, NetworkStatusChangedArgs q)
             {

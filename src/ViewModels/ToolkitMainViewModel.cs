@@ -8,14 +8,8 @@ using System.Security.Cryptography;
 using TunesCare.Dialogs;
 using System.Windows.Interop;
 using TunesCare.Manager;
-using TunesCare.API;
 using Peldabex.Util;
-using SharedLibrary.Share.Library;
-using SharedLibrary.Share.Type;
-using SharedLibrary.Share.ApiCall;
-using SharedLibrary.Share.SerialCom;
 using System.Net.NetworkInformation;
-using ReiBootWrapper;
 using System.ServiceProcess;
 using WebLogWrapper;
 

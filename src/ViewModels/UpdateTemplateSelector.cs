@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using TunesCare.Dialog;
 using TunesCare.Helper;
-using Tenorshare.UI.Windows.Controls;
+using Peldabex.UI.Windows.Controls;
 
 namespace TunesCare.ViewModels
 {
