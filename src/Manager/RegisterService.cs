@@ -222,6 +222,7 @@ namespace TunesCare.Manager
             }
             else
             {
+                currentState = RegistrationState.NotMatch;
                 OnRegistionChanged(RegistrationState.NotMatch);
                 return RegistrationState.NotMatch;
             }

@@ -61,7 +61,7 @@ namespace Peldabex.UI.Presentation
             }
             else
             {
-                UIDispatcher.BeginInvoke(action);
+                UIDispatcher.BeginInvoke(DispatcherPriority.Normal, action);
             }
         }
     }
