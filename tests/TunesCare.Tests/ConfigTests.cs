@@ -5,6 +5,7 @@ using Xunit;
 
 namespace TunesCare.Tests
 {
+    [Collection("Program")]
     public class ConfigTests
     {
         [Fact]
@@ -25,7 +26,7 @@ namespace TunesCare.Tests
         [Fact]
         public void WrittenConfigReadsBackAsTheDefaults()
         {
-            string file = Path.Combine(TestEnvironment.Prepare(), "written.xml");
+            string file = Path.Combine(TestEnvironment.Folder, "written.xml");
             ConfigManager.GetInstance().WriteConfig(file);
             ConfigManager.GetInstance().ReadConfig(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.xml"));
             ConfigInfo shipped = ConfigManager.GetInstance().AppConfig;
@@ -44,7 +45,7 @@ namespace TunesCare.Tests
         [Fact]
         public void MissingConfigThrows()
         {
-            Assert.Throws<FileNotFoundException>(() => ConfigManager.GetInstance().ReadConfig(Path.Combine(TestEnvironment.Prepare(), "missing.xml")));
+            Assert.Throws<FileNotFoundException>(() => ConfigManager.GetInstance().ReadConfig(Path.Combine(TestEnvironment.Folder, "missing.xml")));
         }
     }
 }

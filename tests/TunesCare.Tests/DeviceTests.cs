@@ -7,12 +7,13 @@ using Xunit;
 
 namespace TunesCare.Tests
 {
+    [Collection("Program")]
     public class DeviceTests
     {
         [Fact]
         public void DeviceListFollowsConnectStateChangeAndRemoval()
         {
-            string list = Path.Combine(TestEnvironment.Prepare(), "devices.txt");
+            string list = Path.Combine(TestEnvironment.Folder, "devices.txt");
             Environment.SetEnvironmentVariable("TUNESCARE_DEVICE_LIST", list);
             Func<DeviceContent> device = () => DeviceManager.GetInstance().DeviceList.ToArray().FirstOrDefault(d => d.Info.DeviceName == "Test iPhone");
 

@@ -10,14 +10,10 @@ using Xunit;
 
 namespace TunesCare.Tests
 {
+    [Collection("Program")]
     public class DownloadTests
     {
         private readonly byte[] served = Enumerable.Range(0, 1 << 20).Select(i => (byte)(i * 7)).ToArray();
-
-        public DownloadTests()
-        {
-            TestEnvironment.Prepare();
-        }
 
         [Fact]
         public void InstallCommandDownloadsITunesPausesAndResumes()

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace TunesCare.Tests
 {
+    [Collection("Program")]
     public class RegistrationTests : IDisposable
     {
         private readonly string regFile;
@@ -15,7 +16,7 @@ namespace TunesCare.Tests
 
         public RegistrationTests()
         {
-            regFile = Path.Combine(TestEnvironment.Prepare(), "AppVendor", "TunesCare.dat");
+            regFile = Path.Combine(TestEnvironment.Folder, "AppVendor", "TunesCare.dat");
             RegisterService.GetInstance().RegistionChangedEvent += raised.Add;
         }
 

@@ -7,42 +7,42 @@ using System.Threading;
 using Peldabex.UI.Presentation;
 using Xunit;
 
-// The program's managers and view models are singletons, so the tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace TunesCare.Tests
 {
     /// <summary>
+    /// The program's managers and view models are singletons, so all tests run in this one
+    /// collection, one at a time.
+    /// </summary>
+    [CollectionDefinition("Program")]
+    public class ProgramCollection : ICollectionFixture<TestEnvironment>
+    {
+    }
+
+    /// <summary>
     /// Points TEMP and the application-data folder at a temporary folder before the program's
     /// singletons first read them, and keeps a UI dispatcher that is never pumped, so that what the
-    /// program queues for its views (which do not run under Mono) waits there.
+    /// program queues for its views (which do not run under Mono) waits there. The folder is removed
+    /// after the tests.
     /// </summary>
-    static class TestEnvironment
+    public class TestEnvironment : IDisposable
     {
-        private static readonly object sync = new object();
-        private static string folder;
+        public static string Folder { get; private set; }
 
-        /// <summary>
-        /// Sets the environment up once; returns the temporary folder.
-        /// </summary>
-        public static string Prepare()
+        public TestEnvironment()
         {
-            lock (sync)
-            {
-                if (folder == null)
-                {
-                    folder = Path.Combine(Path.GetTempPath(), "TunesCare.Tests." + Guid.NewGuid().ToString("N"));
-                    Directory.CreateDirectory(folder);
-                    Environment.SetEnvironmentVariable("TEMP", folder);
-                    Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
-                    Environment.SetEnvironmentVariable("TUNESCARE_WEBLOG_FILE", Path.Combine(folder, "weblog.txt"));
-                    Thread ui = new Thread(() => DispatcherHelper.Initialize());
-                    ui.Start();
-                    ui.Join();
-                    AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(folder, true);
-                }
-                return folder;
-            }
+            Folder = Path.Combine(Path.GetTempPath(), "TunesCare.Tests." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Folder);
+            Environment.SetEnvironmentVariable("TEMP", Folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder);
+            Environment.SetEnvironmentVariable("TUNESCARE_WEBLOG_FILE", Path.Combine(Folder, "weblog.txt"));
+            Thread ui = new Thread(() => DispatcherHelper.Initialize());
+            ui.Start();
+            ui.Join();
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Folder, true);
         }
 
         public static void WaitFor(Func<bool> condition, int seconds = 20)
@@ -62,7 +62,7 @@ namespace TunesCare.Tests
         {
             string text = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.xml"));
             int start = text.IndexOf("<" + element + ">") + element.Length + 2;
-            string file = Path.Combine(Prepare(), "config.xml");
+            string file = Path.Combine(Folder, "config.xml");
             File.WriteAllText(file, text.Substring(0, start) + value + text.Substring(text.IndexOf("</" + element + ">")));
             Manager.ConfigManager.GetInstance().ReadConfig(file);
         }

@@ -7,12 +7,13 @@ using Xunit;
 
 namespace TunesCare.Tests
 {
+    [Collection("Program")]
     public class WebLogTests
     {
         [Fact]
         public void UsageRecordsAndFeedbackAreKept()
         {
-            string records = Path.Combine(TestEnvironment.Prepare(), "weblog.txt");
+            string records = Path.Combine(TestEnvironment.Folder, "weblog.txt");
             ConfigManager.GetInstance().ReadConfig(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.xml"));
 
             LogHelper.WriteWebLog(UserOperation.REPAIR_ITUNES_DEEP);
