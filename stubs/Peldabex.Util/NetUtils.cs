@@ -92,15 +92,18 @@ namespace Peldabex.Util.NetUtils
             new Thread(() => Download()) { IsBackground = true }.Start();
         }
 
+        /// <summary>
+        /// Holds the download. Pause and Resume raise no StatusChanged: the caller knows of them.
+        /// </summary>
         public void Pause()
         {
             running.Reset();
-            SetStatus(DownloadStatus.Paused);
+            Status = DownloadStatus.Paused;
         }
 
         public void Resume()
         {
-            SetStatus(DownloadStatus.Downloading);
+            Status = DownloadStatus.Downloading;
             running.Set();
         }
 

@@ -87,14 +87,20 @@ namespace TunesCare.Tests
         /// cannot be compiled at all.
         /// </summary>
         [Fact]
-        public void UpdateDownloadsTheNewVersion()
+        public void UpdateDownloadsTheNewVersionWithAPause()
         {
-            using (LoopbackServer server = new LoopbackServer(target => target == "/TunesCare-setup.exe" ? served : null))
+            using (LoopbackServer server = new LoopbackServer(target => target == "/TunesCare-setup.exe" ? served : null) { ChunkDelay = 20 })
             {
                 TestEnvironment.ReadConfigWith("DownloadURL", server.Address + "/TunesCare-setup.exe");
                 UpdateViewModel model = new UpdateViewModel();
 
                 model.DownloadCommand.Execute(null);
+                TestEnvironment.WaitFor(() => model.DownloadSize > 0);
+                model.PauseDownloadCommand.Execute(null);
+                Thread.Sleep(200);
+                Assert.Equal(UpdateStatues.CancelDownload, model.State);
+
+                model.ResumeDownloadCommand.Execute(null);
                 TestEnvironment.WaitFor(() => model.State == UpdateStatues.DownloadComplete);
                 Assert.Equal(served.Length, model.DownloadSize);
                 File.Delete(Path.Combine(Path.GetTempPath(), "TunesCare-setup.exe"));
