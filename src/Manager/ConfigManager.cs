@@ -252,9 +252,9 @@ namespace TunesCare.Manager
             // must load or write a config first.
             try
             {
-                // ReadWrite access means a read-only or locked config file makes loading fail even
-                // though the file is only read.
-                using (FileStream fileStream = new FileStream(configName, System.IO.FileMode.Open, FileAccess.ReadWrite))
+                // Read access alone, so a read-only config file, or one another reader holds open,
+                // still loads.
+                using (FileStream fileStream = new FileStream(configName, System.IO.FileMode.Open, FileAccess.Read))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(ConfigInfo));
                     // Missing elements deserialize as null members and missing numeric values as

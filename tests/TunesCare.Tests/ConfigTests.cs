@@ -11,7 +11,12 @@ namespace TunesCare.Tests
         [Fact]
         public void ShippedConfigHoldsEveryValueTheProgramReads()
         {
-            ConfigManager.GetInstance().ReadConfig(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.xml"));
+            // Another reader holds the file open meanwhile: the config is only read.
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.xml");
+            using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                ConfigManager.GetInstance().ReadConfig(file);
+            }
             ConfigInfo config = ConfigManager.GetInstance().AppConfig;
 
             Assert.Equal(101, config.SiteInfo.SiteID);
