@@ -131,7 +131,8 @@ namespace TunesCare.Helper
         public void ChangeLanguage(string lcid)
         {
             this.CurrentLanguage.IsCurrentLanguage = false;
-            CurrentLanguage = LanguageInfos.Find(p => p.LanguageCulture.TwoLetterISOLanguageName  == lcid);
+            //没有对应的语言包时使用英语
+            CurrentLanguage = LanguageInfos.Find(p => p.LanguageCulture.TwoLetterISOLanguageName  == lcid) ?? LanguageInfos.Find(p => p.CustomName == "English(US)");
             CurrentLanguage.IsCurrentLanguage = true;
             //加载新语言资源文件
             try
@@ -236,6 +237,8 @@ namespace TunesCare.Helper
                         if (item != null)
                         {
                             CurrentLanguage = item;
+                            item.IsCurrentLanguage = true;
+                            ApplyResourceDictionary(item.LanguageResource, defaultResource);
                         }
                         else
                         {
