@@ -110,19 +110,21 @@ namespace TunesCare.Helper
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                LogHelper.WriteLog(ex.Message, ex);
+                Step = InstallItunesStep.DownloadTimeOut;
             }  
         }
         private void InstallItunes()
         {
             //上次遗留的文件夹,先删掉
-            if (Directory.Exists(Path.GetFileNameWithoutExtension(iTunesFile)))
+            string extractDirectory = Path.Combine(Path.GetDirectoryName(iTunesFile), Path.GetFileNameWithoutExtension(iTunesFile));
+            if (Directory.Exists(extractDirectory))
             {
-                Common.DeleteDirectory(Path.GetFileNameWithoutExtension(iTunesFile));
+                Common.DeleteDirectory(extractDirectory);
             }
-            if (Common.GetHardDiskFreeSpace("C:\\") < 1073741824)
+            if (Common.GetHardDiskFreeSpace(Environment.GetEnvironmentVariable("SystemDrive") + "\\") < 1073741824)
             {
                
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
@@ -176,7 +178,7 @@ namespace TunesCare.Helper
             string version = iTunesHelper.GetiTunesVersion();
             if (!string.IsNullOrEmpty(version))
             {
-                if (version.CompareTo("12.1.3.0") < 0)
+                if (new Version(version).CompareTo(new Version("12.1.3.0")) < 0)
                 {
                     return true;
                 }
@@ -256,7 +258,7 @@ namespace TunesCare.Helper
             }
             set
             {
-                installMessage = String.Format(LanguageHelper.GetInstance().GetString("page_repair_install_component"), value);
+                installMessage = value == string.Empty ? value : String.Format(LanguageHelper.GetInstance().GetString("page_repair_install_component"), value);
             }
         }
 

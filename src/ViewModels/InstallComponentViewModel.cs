@@ -66,11 +66,14 @@ namespace TunesCare.ViewModels
             set
             {
                 downloadedFileSize = value;
-                downloadSizeList.Add(value);
+                lock (downloadSizeList)
+                {
+                    downloadSizeList.Add(value);
+                }
                 RaisePropertyChanged("DownloadedFileSize");
             }
         }
-        double zeroSpeedCount=0;//下载过程中速度为0出现的次数
+        double zeroSpeedCount=0;//下载过程中速度连续为0出现的次数
         double downloadSpeed;
         public double DownloadSpeed
         {
@@ -80,6 +83,10 @@ namespace TunesCare.ViewModels
                 if (value==0)
                 {
                     zeroSpeedCount++;
+                }
+                else
+                {
+                    zeroSpeedCount = 0;
                 }
                 if (zeroSpeedCount>20 && Step==InstallComponentStep.Downloading)
                 {
@@ -96,7 +103,7 @@ namespace TunesCare.ViewModels
             get { return installMessage; }
             set
             {
-                installMessage = string.Format(LanguageHelper.GetInstance().GetString("page_repair_install_component"), value);
+                installMessage = value == string.Empty ? value : string.Format(LanguageHelper.GetInstance().GetString("page_repair_install_component"), value);
                 RaisePropertyChanged("InstallMessage");
             }
         }
@@ -181,15 +188,21 @@ namespace TunesCare.ViewModels
 
         void DownloadedFileSizeTimer_Tick(object sender, EventArgs e)
         {
-            downloadSizeList.Add(DownloadedFileSize);
+            lock (downloadSizeList)
+            {
+                downloadSizeList.Add(DownloadedFileSize);
+            }
         }
 
         void SpeedTimer_Tick(object sender, EventArgs e)
         {
-            if (downloadSizeList.Count > 0)
+            lock (downloadSizeList)
             {
-                DownloadSpeed = (downloadSizeList.Last() - downloadSizeList.First()) / 2;
-                downloadSizeList.Clear();
+                if (downloadSizeList.Count > 0)
+                {
+                    DownloadSpeed = (downloadSizeList.Last() - downloadSizeList.First()) / 2;
+                    downloadSizeList.Clear();
+                }
             }
         }
         public RelayCommand InstallCommand
@@ -309,6 +322,7 @@ namespace TunesCare.ViewModels
                 catch (Exception ex)
                 {
                     LogHelper.WriteLog(ex.Message, ex);
+                    Step = InstallComponentStep.DownloadTimeOut;
                 }
             });
         }
@@ -342,7 +356,7 @@ namespace TunesCare.ViewModels
                 Common.DeleteDirectory(extractDirectory);
             }
             //如果硬盘空间不够
-            if (Common.GetHardDiskFreeSpace("C:\\") < 1024 * 1024 * 1024)
+            if (Common.GetHardDiskFreeSpace(Environment.GetEnvironmentVariable("SystemDrive") + "\\") < 1024 * 1024 * 1024)
             {
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
@@ -399,7 +413,7 @@ namespace TunesCare.ViewModels
             string itunesVersion = iTunesHelper.GetiTunesVersion();
             if(!string.IsNullOrEmpty(itunesVersion))
             {
-                if (itunesVersion.CompareTo("12.1.3.0") < 0)
+                if (new Version(itunesVersion).CompareTo(new Version("12.1.3.0")) < 0)
                 {
                     LogHelper.WriteLog("iTunes Version too old!");
                     return true;
