@@ -37,13 +37,17 @@ namespace TunesCare.Dialogs
             try
             {
                 Helper.LogHelper.WriteWebLog(WebLogWrapper.UserOperation.UserClickTCInstall, "");
-                p.StartInfo.UseShellExecute = false;
+                // Started through the shell, so an installer that asks for elevation gets it.
+                p.StartInfo.UseShellExecute = true;
                 p.StartInfo.FileName = ((ViewModels.ICareFoneDownloadViewModel)DataContext).filePath;
                 p.StartInfo.CreateNoWindow = true;
                 p.Start();
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                Helper.LogHelper.WriteLog(ex.Message, ex);
+                MessageDialog.ShowMessageA(ex.Message, this, MessageDialogType.None);
+            }
             this.Close();
             Instance = null;
         }

@@ -14,10 +14,12 @@ namespace TunesCare.ViewModels
         UpgradeHelper helper;
         public void InitDownloader()
         {
-            if (helper==null)
+            // The handlers are added once, with the helper.
+            if (helper != null)
             {
-                helper = new  UpgradeHelper(ConfigManager.GetInstance().AppConfig.SiteInfo.DownloadURL);
+                return;
             }
+            helper = new  UpgradeHelper(ConfigManager.GetInstance().AppConfig.SiteInfo.DownloadURL);
             helper.StatusChangedHandle += (p) => {
                 switch (p)
                 {
@@ -166,15 +168,18 @@ namespace TunesCare.ViewModels
             Process p = new Process(); //声明一个进程
             try
             {
-                p.StartInfo.UseShellExecute = false;
+                // Started through the shell, so an installer that asks for elevation gets it.
+                p.StartInfo.UseShellExecute = true;
                 p.StartInfo.FileName = helper.FileName;
                 p.StartInfo.CreateNoWindow = true;//设置不显示进程窗口
                 p.Start();
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message);
+                LogHelper.WriteLog(ex.Message, ex);
+                Dialogs.MessageDialog.ShowMessageA(ex.Message, System.Windows.Application.Current.MainWindow, Dialogs.MessageDialogType.None);
             }
+            p.Dispose();
         }
         public RelayCommand PauseDownloadCommand
         {
