@@ -45,14 +45,15 @@ namespace TunesCare
             LanguageHelper.GetInstance().LoadLanguageFile(AppDomain.CurrentDomain.BaseDirectory + "Languages");
             ConfigManager.GetInstance().ReadConfig(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.xml"));
 
-            // A failure while creating the device manager is swallowed, and startup goes on
+            // A failure while creating the device manager is logged, and startup goes on
             // without it.
             try
             {
                 DeviceManager deviceManager = DeviceManager.GetInstance();
             }
-            catch
+            catch (Exception ex)
             {
+                LogHelper.WriteLog(ex.Message, ex);
             }
 
             //首先检测注册文件
@@ -90,9 +91,11 @@ namespace TunesCare
         }
 
         //UI线程外未处理异常
+        // The handler waits for the UI thread to log and show the dialog, since the runtime ends
+        // the process as soon as it returns.
         void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            DispatcherHelper.CheckBeginInvokeOnUI(() =>
+            Current.Dispatcher.Invoke(() =>
             {
                 LogHelper.WriteLog(e.ExceptionObject.ToString());
                 ExceptionDialog.ShowMessage(e.ExceptionObject.ToString(), e.ExceptionObject.ToString(), Current.MainWindow);

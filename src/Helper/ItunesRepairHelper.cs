@@ -107,6 +107,7 @@ namespace TunesCare.Helper
                     p.Start();
                 }
                 catch { }
+                p.Dispose();
             });
         
         }
@@ -157,6 +158,7 @@ namespace TunesCare.Helper
                     p.Start();
                 }
                 catch { }
+                p.Dispose();
 
             });
         }

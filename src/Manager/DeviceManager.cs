@@ -28,8 +28,9 @@ namespace TunesCare.Manager
                     ReiBootWrapper.GetInstance().DeviceModeChangeEvent += DeviceManager_DeviceModeChangeEvent;
                     ReiBootWrapper.GetInstance().Connect();
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    Helper.LogHelper.WriteLog(ex.Message, ex);
                     _instance = null;
                 }
             });

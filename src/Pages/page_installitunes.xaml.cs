@@ -150,14 +150,15 @@ namespace TunesCare.Pages
             timer.Tick += new EventHandler((p, q) =>
             {
                 // When i reaches 0 Restart runs, but the label is still rewritten afterwards and i
-                // goes negative; the timer is never stopped here, so ticks continue until Shutdown
-                // ends the process.
+                // goes negative; ticks continue until Shutdown ends the process, or until the text
+                // block unloads, which stops this countdown (a new load starts a new one).
                 if (i == 0)
                 {
                     Restart();
                 }
                 (sender as TextBlock).Text = string.Format(LanguageHelper.GetInstance().GetString("page_repair_restart"), i--);
             });
+            (sender as TextBlock).Unloaded += (p, q) => timer.Stop();
             timer.IsEnabled = true;
             timer.Start();
         }
