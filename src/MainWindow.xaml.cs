@@ -30,7 +30,7 @@ namespace TunesCare
         private System.Windows.Controls.MenuItem btnMenuSubmit;
         private System.Windows.Controls.MenuItem btnMenuLanguage;
 
-        private System.Windows.Controls.Image IGTitleContainer;
+        private System.Windows.Controls.Image logoImage;
         public MainWindow()
         {
             // 监听注册状态改变的消息
@@ -68,7 +68,7 @@ namespace TunesCare
 
 
             // 获取注册相关控件
-            IGTitleContainer = GetTemplateChild("Logo_image") as System.Windows.Controls.Image;
+            logoImage = GetTemplateChild("Logo_image") as System.Windows.Controls.Image;
             // Only the No (registered) state changes the template defaults here. This must match
             // the No branch of OnRegistionChangedEvent.
             if (RegisterService.GetInstance().CurrentState == WebLogWrapper.RegistrationState.No)
@@ -77,7 +77,7 @@ namespace TunesCare
                 Btn_purchase.Visibility = Visibility.Hidden;
                 Btn_register.Visibility = Visibility.Hidden;
                 //未注册使用免费版logo
-                IGTitleContainer.Source = new BitmapImage(new Uri("pack://application:,,,/TunesCare;Component/Themes/Images/logo_TunesCare.png"));
+                logoImage.Source = new BitmapImage(new Uri("pack://application:,,,/TunesCare;Component/Themes/Images/logo_TunesCare.png"));
             }
 
             btnMenuSubmit.Click += menu_Submit_Click;
@@ -119,7 +119,7 @@ namespace TunesCare
                     Btn_purchase.Visibility = Visibility.Hidden;
                     Btn_register.Visibility = Visibility.Hidden;
                     //注册取消后使用免费版logo
-                    IGTitleContainer.Source = new BitmapImage(new Uri("pack://application:,,,/TunesCare;Component/Themes/Images/logo_TunesCare.png"));
+                    logoImage.Source = new BitmapImage(new Uri("pack://application:,,,/TunesCare;Component/Themes/Images/logo_TunesCare.png"));
                 });
             }
             else
@@ -128,7 +128,7 @@ namespace TunesCare
                 {
                     Btn_purchase.Visibility = Visibility.Visible;
                     Btn_register.Visibility = Visibility.Visible;
-                    IGTitleContainer.Source = new BitmapImage(new Uri("pack://application:,,,/TunesCare;Component/Themes/Images/logo_title.png"));
+                    logoImage.Source = new BitmapImage(new Uri("pack://application:,,,/TunesCare;Component/Themes/Images/logo_title.png"));
                 });
             }
         }

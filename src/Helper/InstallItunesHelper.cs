@@ -89,13 +89,13 @@ namespace TunesCare.Helper
                     int ret = 0;
                     for (int i = 0; i < 3; i++)
                     {
-                        ret = TunesCareWrapper.DownloadItunes(iTunesFile, (downedSize, totalSize) =>
+                        ret = TunesCareWrapper.DownloadItunes(iTunesFile, (downloadedSize, totalSize) =>
                         {
                             if (totalSize != 0)
                             {
-                                this.DownloadedFileSize = Convert.ToDouble(downedSize);
+                                this.DownloadedFileSize = Convert.ToDouble(downloadedSize);
                                 this.TotalFileSize = Convert.ToDouble(totalSize);
-                                this.DownloadProgressValue = Convert.ToDouble(downedSize) / Convert.ToDouble(totalSize);
+                                this.DownloadProgressValue = Convert.ToDouble(downloadedSize) / Convert.ToDouble(totalSize);
                             }
                         });
                         if (ret == 0)

@@ -126,13 +126,13 @@ namespace TunesCare.Helper
 
         /// <summary>
         /// 改变语言
-        /// lcid 语言编号
+        /// languageCode 两字母语言代码
         /// </summary>
-        public void ChangeLanguage(string lcid)
+        public void ChangeLanguage(string languageCode)
         {
             this.CurrentLanguage.IsCurrentLanguage = false;
             //没有对应的语言包时使用英语
-            CurrentLanguage = LanguageInfos.Find(p => p.LanguageCulture.TwoLetterISOLanguageName  == lcid) ?? LanguageInfos.Find(p => p.CustomName == "English(US)");
+            CurrentLanguage = LanguageInfos.Find(p => p.LanguageCulture.TwoLetterISOLanguageName  == languageCode) ?? LanguageInfos.Find(p => p.CustomName == "English(US)");
             CurrentLanguage.IsCurrentLanguage = true;
             //加载新语言资源文件
             try
@@ -145,7 +145,7 @@ namespace TunesCare.Helper
             }
             RegistryHelper.SetRegistryData(Microsoft.Win32.Registry.LocalMachine,
                                "SoftWare\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{TunesCare}_is1"
-                              , "Inno Setup: Language", lcid);
+                              , "Inno Setup: Language", languageCode);
             ChangeLanguageEvent?.Invoke(this, new EventArgs());
         }
 

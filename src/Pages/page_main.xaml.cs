@@ -540,12 +540,12 @@ namespace TunesCare.Pages
 		{
 			// The companion counts as installed when either uninstall key has a non-empty
 			// UninstallString under HKLM; only an empty string on both means not installed.
-			string iCareFoneRePair_KeyPath1 = "SoftWare\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\iCareFone";
-			string iCareFoneFullRePair_KeyPath2 = "SoftWare\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Tenorshare iCareFone";
+			string iCareFoneKeyPath = "SoftWare\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\iCareFone";
+			string iCareFoneFullNameKeyPath = "SoftWare\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Tenorshare iCareFone";
 			string Detect_Value_Name = "UninstallString";
-			string output1 = Peldabex.Util.RegistryHelper.GetRegistryData(Registry.LocalMachine, iCareFoneRePair_KeyPath1, Detect_Value_Name);
+			string output1 = Peldabex.Util.RegistryHelper.GetRegistryData(Registry.LocalMachine, iCareFoneKeyPath, Detect_Value_Name);
 
-			string output2 = Peldabex.Util.RegistryHelper.GetRegistryData(Registry.LocalMachine, iCareFoneFullRePair_KeyPath2, Detect_Value_Name);
+			string output2 = Peldabex.Util.RegistryHelper.GetRegistryData(Registry.LocalMachine, iCareFoneFullNameKeyPath, Detect_Value_Name);
 			if ((output1 == "") && (output2 == ""))
 				return false;
 

@@ -110,29 +110,29 @@ namespace TunesCare.ViewModels
             {
                 // The templates are resources of the ancestor UserControl named
                 // "Frame_InstallItunes".
-                System.Windows.Controls.UserControl userContrl = VisualTreeHelper.GetParentObject<System.Windows.Controls.UserControl>(container, "Frame_InstallItunes");
+                System.Windows.Controls.UserControl userControl = VisualTreeHelper.GetParentObject<System.Windows.Controls.UserControl>(container, "Frame_InstallItunes");
                 switch ((InstallComponentStep)item)
                 {
                     case InstallComponentStep.State_Error:
-                        return userContrl.FindResource("iTunesErrorTemplate") as DataTemplate;
+                        return userControl.FindResource("iTunesErrorTemplate") as DataTemplate;
                     case InstallComponentStep.State_OK:
-                        return userContrl.FindResource("iTunesOKTemplate") as DataTemplate;
+                        return userControl.FindResource("iTunesOKTemplate") as DataTemplate;
                     case InstallComponentStep.DownloadTimeOut:
-                        return userContrl.FindResource("FixTimeOutTemplate") as DataTemplate;
+                        return userControl.FindResource("FixTimeOutTemplate") as DataTemplate;
                     case InstallComponentStep.Downloading:
                     // A finished download keeps the downloading view until the step moves to
                     // Installing.
                     case InstallComponentStep.DownloadFinished:
-                        return userContrl.FindResource("DownloadingTemplate") as DataTemplate;
+                        return userControl.FindResource("DownloadingTemplate") as DataTemplate;
                     case InstallComponentStep.Installing:
-                        return userContrl.FindResource("FixingTemplate") as DataTemplate;
+                        return userControl.FindResource("FixingTemplate") as DataTemplate;
                     case InstallComponentStep.InstallSucceed:
-                        return userContrl.FindResource("FixSucceedTemplate") as DataTemplate;
+                        return userControl.FindResource("FixSucceedTemplate") as DataTemplate;
                     case InstallComponentStep.InstallFailed:
                     // Low disk space during download or install is shown as a failed fix.
                     case InstallComponentStep.DownloadLowDisk:
                     case InstallComponentStep.InstallLowSysDisk:
-                        return userContrl.FindResource("FixFailedTemplate") as DataTemplate;
+                        return userControl.FindResource("FixFailedTemplate") as DataTemplate;
                 }
             }
             return base.SelectTemplate(item, container);
