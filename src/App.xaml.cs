@@ -49,7 +49,7 @@ namespace TunesCare
             // without it.
             try
             {
-                DeviceManager deviceManager = DeviceManager.GetInstance();
+                DeviceManager.GetInstance();
             }
             catch (Exception ex)
             {

@@ -18,8 +18,7 @@ namespace TunesCare.Dialogs
         {
             tb_versionText.Text = ConfigManager.GetInstance().AppConfig.VersionInfo.Version;
             link_home.Text = LanguageHelper.GetInstance().GetString("about_help");
-            string copyRightString = string.Format("Copyright© 2007-{0} Sample Soft Co.,Ltd", DateTime.Now.Year);
-            tb_copyRight.Text = copyRightString;
+            tb_copyRight.Text = string.Format("Copyright© 2007-{0} Sample Soft Co.,Ltd", DateTime.Now.Year);
         }
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {

@@ -98,9 +98,7 @@ namespace TunesCare.Helper
                 //run iTunes
                 Process p = new Process();
                 p.StartInfo.UseShellExecute = false;
-
-                string itunesPath = iTunesHelper.GetiTunesPath();
-                p.StartInfo.FileName = itunesPath;
+                p.StartInfo.FileName = iTunesHelper.GetiTunesPath();
                 p.StartInfo.CreateNoWindow = true;
                 try
                 {
@@ -149,9 +147,7 @@ namespace TunesCare.Helper
                 //run iTunes
                 Process p = new Process();
                 p.StartInfo.UseShellExecute = false;
-
-                string itunesPath = iTunesHelper.GetiTunesPath();
-                p.StartInfo.FileName = itunesPath;
+                p.StartInfo.FileName = iTunesHelper.GetiTunesPath();
                 p.StartInfo.CreateNoWindow = true;
                 try
                 {

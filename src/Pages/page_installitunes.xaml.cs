@@ -126,7 +126,7 @@ namespace TunesCare.Pages
         {
             // Owned by the main window so the modal dialog centres on it and blocks it until
             // closed.
-            Window dialog = new FeedbackDialog() as Window;
+            Window dialog = new FeedbackDialog();
             dialog.Owner = Application.Current.MainWindow;
             dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             dialog.ShowDialog();
